@@ -1,10 +1,7 @@
-using APBusinessCore.Calculation.GstCalculation;
 using APModels;
 using APModels.BindingModel;
 using APModels.ResponseModel;
 using APModels.ResultModel;
-using APModels.ReviewModels;
-using APUtility.Utilities.ManageCookie;
 using ClosedXML.Excel;
 using ExcelDataReader;
 using Microsoft.AspNetCore.Http;
@@ -344,14 +341,14 @@ namespace TelleLia.Controllers
                                 }
                                 continue;
                             }
-                            row.Cell("S").SetFormulaR1C1($"F{row.RowNumber()}-O{row.RowNumber()}");
-                            row.Cell("T").SetFormulaR1C1($"G{row.RowNumber()}-P{row.RowNumber()}");
-                            row.Cell("U").SetFormulaR1C1($"H{row.RowNumber()}-Q{row.RowNumber()}");
-                            row.Cell("V").SetFormulaR1C1($"I{row.RowNumber()}-R{row.RowNumber()}");
-                            row.Cell("AE").SetFormulaR1C1($"W{row.RowNumber()}+AA{row.RowNumber()}");
-                            row.Cell("AF").SetFormulaR1C1($"X{row.RowNumber()}+AB{row.RowNumber()}");
-                            row.Cell("AG").SetFormulaR1C1($"Y{row.RowNumber()}+AC{row.RowNumber()}");
-                            row.Cell("AH").SetFormulaR1C1($"Z{row.RowNumber()}+AD{row.RowNumber()}");
+                            row.Cell("S").SetFormulaA1($"F{row.RowNumber()}-O{row.RowNumber()}");
+                            row.Cell("T").SetFormulaA1($"G{row.RowNumber()}-P{row.RowNumber()}");
+                            row.Cell("U").SetFormulaA1($"H{row.RowNumber()}-Q{row.RowNumber()}");
+                            row.Cell("V").SetFormulaA1($"I{row.RowNumber()}-R{row.RowNumber()}");
+                            row.Cell("AE").SetFormulaA1($"W{row.RowNumber()}+AA{row.RowNumber()}");
+                            row.Cell("AF").SetFormulaA1($"X{row.RowNumber()}+AB{row.RowNumber()}");
+                            row.Cell("AG").SetFormulaA1($"Y{row.RowNumber()}+AC{row.RowNumber()}");
+                            row.Cell("AH").SetFormulaA1($"Z{row.RowNumber()}+AD{row.RowNumber()}");
                             row.Cells().Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
                             row.Cells().Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
                             row.Cells().Style.Alignment.Vertical = XLAlignmentVerticalValues.Center;

@@ -15,7 +15,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using APBusinessCore.Legal;
-using APUtility.Classes;
 using Microsoft.AspNetCore.Hosting;
 using TelleLia.Pagination;
 using APModels.FileUpload;
