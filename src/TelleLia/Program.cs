@@ -1,4 +1,8 @@
+using APBusinessCore.FileUpload;
+using APBusinessCore.Legal;
+using APBusinessCore.Website;
 using APDataLayer;
+using APModels.FileUpload;
 using APModels;
 using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.AspNetCore.Builder;
@@ -17,6 +21,9 @@ builder.Services.Configure<Configration>(builder.Configuration.GetSection(nameof
 builder.Services.Configure<WebLinkConfiguration>(builder.Configuration.GetSection(nameof(WebLinkConfiguration)));
 builder.Services.AddDbContext<DatabaseContext>(options =>
     options.UseSqlite(builder.Configuration.GetConnectionString("DefaultConnection")));
+builder.Services.AddScoped<ILegalModelFactory, LegalModelFactory>();
+builder.Services.AddScoped<IPCRWebBinding, PCRWebBinding>();
+builder.Services.AddScoped<IFileUpload, FileUploadService>();
 
 var app = builder.Build();
 

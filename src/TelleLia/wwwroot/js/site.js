@@ -30,6 +30,8 @@ document.addEventListener('submit', async function (e) {
 });
 
 document.addEventListener('click', async function (e) {
+    var get = e.target.dataset && e.target.dataset.get;
+    if (get) document.querySelector(e.target.dataset.into).innerHTML = await (await fetch(get)).text();
     var url = e.target.dataset && e.target.dataset.post;
     if (!url) return;
     answer(await (await fetch(url, { method: 'POST' })).json());
