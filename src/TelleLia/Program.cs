@@ -1,5 +1,8 @@
 using APBusinessCore.FileUpload;
+using APBusinessCore.GSTAPIIntegration;
+using APBusinessCore.Industry;
 using APBusinessCore.Legal;
+using APBusinessCore.State;
 using APBusinessCore.Website;
 using APDataLayer;
 using APModels.FileUpload;
@@ -24,6 +27,9 @@ builder.Services.AddDbContext<DatabaseContext>(options =>
 builder.Services.AddScoped<ILegalModelFactory, LegalModelFactory>();
 builder.Services.AddScoped<IPCRWebBinding, PCRWebBinding>();
 builder.Services.AddScoped<IFileUpload, FileUploadService>();
+builder.Services.AddScoped<IState, StateService>();
+builder.Services.AddScoped<IIndustry, IndustryService>();
+builder.Services.AddScoped<IGSTAPIINtegration, GSTAPIIntegrationService>();
 
 var app = builder.Build();
 

@@ -7,10 +7,12 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace TelleLia.Tests
 {
-    /// <summary>The site over a temporary SQLite file and web root.</summary>
+    /// <summary>The site over a temporary SQLite file and web root, its HttpClients answered by the stand-in in stubs/.</summary>
     public class SiteFactory : WebApplicationFactory<Program>
     {
         public string Folder { get; } = Path.Combine(Path.GetTempPath(), "tellelia-tests-" + Guid.NewGuid().ToString("N"));
+
+        public WebApplicationFactory<OutsideServers> StandIn { get; } = new WebApplicationFactory<OutsideServers>();
 
         protected override void ConfigureWebHost(IWebHostBuilder builder)
         {
@@ -18,6 +20,8 @@ namespace TelleLia.Tests
             builder.UseSetting("ConnectionStrings:DefaultConnection", "Data Source=" + Path.Combine(Folder, "test.db"));
             builder.UseSetting("Configration:PickupDirectory", Path.Combine(Folder, "mail"));
             builder.UseWebRoot(Path.Combine(Folder, "wwwroot"));
+            builder.ConfigureServices(services => services.ConfigureHttpClientDefaults(http =>
+                http.ConfigurePrimaryHttpMessageHandler(() => StandIn.Server.CreateHandler())));
         }
 
         public void Seed(Action<DatabaseContext> seed)
@@ -26,6 +30,12 @@ namespace TelleLia.Tests
             var context = scope.ServiceProvider.GetRequiredService<DatabaseContext>();
             seed(context);
             context.SaveChanges();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            StandIn.Dispose();
+            base.Dispose(disposing);
         }
     }
 }

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using APModels.ResponseModel;
+using APUtility.StaticMessages;
 using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
 
@@ -19,6 +21,12 @@ namespace APBusinessCore
                 SuccessMessage = message,
                 Data = data == null ? null : JsonConvert.SerializeObject(data)
             });
+        }
+
+        /// <summary>The rows, or DataNotFound for the Type when there are none.</summary>
+        public static string List<T>(List<T> rows, string Type)
+        {
+            return rows.Count > 0 ? Success(rows) : Failure(Messages.DataNotFound.Replace("@Type", Type));
         }
 
         public static string Failure(string message)

@@ -33,6 +33,7 @@ namespace APDataLayer
 
         protected override void OnModelCreating(ModelBuilder modelBuilder)
         {
+            modelBuilder.Entity<States>().HasMany(s => s.Cities).WithOne().HasForeignKey(c => c.StateId);
             modelBuilder.Entity<Industry>().HasMany(i => i.SubIndustries).WithOne().HasForeignKey(i => i.ParentId);
         }
     }
