@@ -2,6 +2,7 @@ using APBusinessCore.FileUpload;
 using APBusinessCore.GSTAPIIntegration;
 using APBusinessCore.Industry;
 using APBusinessCore.Legal;
+using APBusinessCore.Login;
 using APBusinessCore.State;
 using APBusinessCore.Website;
 using APDataLayer;
@@ -12,6 +13,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using TelleLia.Services.Mailservice;
 
 var builder = WebApplication.CreateBuilder(args);
 
@@ -30,6 +32,8 @@ builder.Services.AddScoped<IFileUpload, FileUploadService>();
 builder.Services.AddScoped<IState, StateService>();
 builder.Services.AddScoped<IIndustry, IndustryService>();
 builder.Services.AddScoped<IGSTAPIINtegration, GSTAPIIntegrationService>();
+builder.Services.AddScoped<ILogin, LoginService>();
+builder.Services.AddScoped<IEmailutilityService, EmailutilityService>();
 
 var app = builder.Build();
 

@@ -53,6 +53,24 @@ namespace TelleLia.Tests
         }
 
         [Fact]
+        public async Task IndustryAndCategoryCheckBoxes_MarkTheSignedInUsersSelections()
+        {
+            var (client, id) = await Accounts.SignUp(_factory, "helper@example.com", "9800000010");
+            _factory.Seed(context =>
+            {
+                context.UserIndustryMapping.Add(new UserIndustryMapping { RegistrationID = id, IndustryId = context.Industry.Single(i => i.IndustryName == "Textiles").IndustryId });
+                context.UserCategoryMapping.Add(new UserCategoryMapping { RegistrationID = id, CategoryId = context.LegalCategory.Single(c => c.CategoryName == "Refunds").CategoryId });
+            });
+            foreach (var (url, selected) in new[] { ("/Helper/FncGetAllIndustriesDataForCheckBox", "Textiles"), ("/Helper/FncGetAllCategoriesDataForCheckBox", "Refunds") })
+            {
+                var answer = JObject.Parse(await client.GetStringAsync(url));
+                var boxes = JArray.Parse((string)answer["Data"]);
+                Assert.Equal(2, boxes.Count);
+                Assert.Equal(new[] { selected }, boxes.Where(b => (bool)b["IsSelected"]).Select(b => (string)b["Text"]));
+            }
+        }
+
+        [Fact]
         public async Task IndustryAndCategoryDropDowns_ListAllRows()
         {
             Assert.Equal(new[] { "Manufacturing", "Textiles" }, await Texts("/Helper/FncGetAllIndustryDataForDropDown"));

@@ -36,6 +36,7 @@ namespace TelleLia.Tests
         {
             StandIn.Dispose();
             base.Dispose(disposing);
+            if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
         }
     }
 }

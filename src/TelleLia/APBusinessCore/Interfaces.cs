@@ -102,11 +102,3 @@ namespace APBusinessCore.GSTAPIIntegration
         Task<string> DeleteClientById(long RegistrationID, string GSTNumbers);
     }
 }
-
-namespace TelleLia.Services.Mailservice
-{
-    public interface IEmailutilityService
-    {
-        void SendEmail(string To, string Subject, string Body);
-    }
-}

@@ -26,7 +26,7 @@ document.addEventListener('submit', async function (e) {
         target.innerHTML = await (await fetch('/Admin/BindInValidGSTIN', { method: 'POST', body: body })).text();
     }
     if (rm.IsRedirect && rm.RedirectUrl) location.href = rm.RedirectUrl;
-    else if (rm.IsSuccess && json.ReturnUrl) location.href = json.ReturnUrl;
+    else if (rm.IsSuccess && (json.ReturnUrl || form.dataset.next)) location.href = json.ReturnUrl || form.dataset.next;
 });
 
 document.addEventListener('click', async function (e) {
