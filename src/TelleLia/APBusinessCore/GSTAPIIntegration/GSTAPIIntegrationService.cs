@@ -40,17 +40,16 @@ namespace APBusinessCore.GSTAPIIntegration
                     continue;
                 }
                 var row = await _context.SearchResult.FirstOrDefaultAsync(s => s.RegistrationID == request.RegistrationId && s.gstin == taxpayer.gstin);
+                taxpayer.RegistrationID = request.RegistrationId;
                 if (row == null)
                 {
-                    row = new SearchResult { RegistrationID = request.RegistrationId };
-                    _context.SearchResult.Add(row);
+                    _context.SearchResult.Add(taxpayer);
                 }
-                row.gstin = taxpayer.gstin;
-                row.lgnm = taxpayer.lgnm;
-                row.tradeNam = taxpayer.tradeNam;
-                row.sts = taxpayer.sts;
-                row.rgdt = taxpayer.rgdt;
-                row.dty = taxpayer.dty;
+                else
+                {
+                    taxpayer.ID = row.ID;
+                    _context.Entry(row).CurrentValues.SetValues(taxpayer);
+                }
                 await _context.SaveChangesAsync();
             }
             return Answer.Success(notAccepted);

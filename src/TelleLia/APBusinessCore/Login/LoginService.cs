@@ -51,15 +51,16 @@ namespace APBusinessCore.Login
             (await _httpClientFactory.CreateClient().GetAsync(url)).EnsureSuccessStatusCode();
         }
 
-        /// <summary>The stored OTP must match; it is then used up.</summary>
-        private bool TakeOtp(Registration user, int OTP)
+        /// <summary>The user, when the stored OTP matches; the OTP is then used up.</summary>
+        private async Task<Registration> UserWithOtp(long Id, int OTP)
         {
-            if (user.OTP == 0 || user.OTP != OTP)
+            var user = await _context.Registration.FindAsync(Id);
+            if (user == null || user.OTP == 0 || user.OTP != OTP)
             {
-                return false;
+                return null;
             }
             user.OTP = 0;
-            return true;
+            return user;
         }
 
         public async Task<string> AddeUser(string FullName, string Mobile, string Email, string Password, string ReferralCode, int Gender, int StateId, int CityId, int Profession)
@@ -89,8 +90,8 @@ namespace APBusinessCore.Login
 
         public async Task<string> VerifyOtp(long Id, int OTP, int Type)
         {
-            var user = await _context.Registration.FindAsync(Id);
-            if (user == null || !TakeOtp(user, OTP))
+            var user = await UserWithOtp(Id, OTP);
+            if (user == null)
             {
                 return Answer.Failure("The OTP is not valid.");
             }
@@ -161,8 +162,8 @@ namespace APBusinessCore.Login
 
         public async Task<string> VerifyOtpChangePass(long Id, int OTP, int Type)
         {
-            var user = await _context.Registration.FindAsync(Id);
-            if (user == null || !TakeOtp(user, OTP))
+            var user = await UserWithOtp(Id, OTP);
+            if (user == null)
             {
                 return Answer.Failure("The OTP is not valid.");
             }
