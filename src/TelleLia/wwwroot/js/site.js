@@ -35,6 +35,8 @@ document.addEventListener('click', async function (e) {
     var url = e.target.dataset && e.target.dataset.post;
     if (!url) return;
     answer(await (await fetch(url, { method: 'POST' })).json());
+    var box = e.target.closest('[data-list]');
+    if (box) loadList(box, box.page);
 });
 
 async function loadList(box, page) {
