@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using static TelleLia.Tests.Accounts;
 
@@ -105,6 +106,20 @@ namespace TelleLia.Tests
             Assert.Equal("The old password is wrong.", (string)wrong["ErrorMessage"]);
             Assert.True((bool)(await Post(client, "/Admin/FncChangePassword", Form("OldPassword", "Secret#1", "NewPassword", "New#2")))["IsSuccess"]);
             Assert.True((bool)(await Post(NewClient(_factory), "/Admin/FncUserLogin", Form("EmailID", "change@example.com", "Password", "New#2")))["IsSuccess"]);
+        }
+
+        [Fact]
+        public async Task Answers_HoldNoPasswordHashOtpOrResetGuid()
+        {
+            var (_, id) = await SignUp(_factory, "secret@example.com", "9800000007");
+            var signIn = await Post(NewClient(_factory), "/Admin/FncUserLogin", Form("EmailID", "secret@example.com", "Password", "Secret#1"));
+            var edit = await Post(NewClient(_factory), "/Admin/FncEdit", Form("RegistrationID", id.ToString()));
+            foreach (var answer in new[] { signIn, edit })
+            {
+                var user = JObject.Parse((string)answer["Data"]);
+                Assert.Equal(id, (long)user["RegistrationID"]);
+                Assert.All(new[] { "Password", "OTP", "ResetGuid" }, field => Assert.Null(user[field]));
+            }
         }
     }
 }

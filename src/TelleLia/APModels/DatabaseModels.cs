@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using Newtonsoft.Json;
 
 namespace APModels.DatabaseModels
 {
@@ -11,6 +12,7 @@ namespace APModels.DatabaseModels
         public string LastName { get; set; }
         public string Email { get; set; }
         public string MobileNumber { get; set; }
+        [JsonIgnore]
         public string Password { get; set; }
         public int RegistrationType { get; set; }
         public string userImage { get; set; }
@@ -22,7 +24,9 @@ namespace APModels.DatabaseModels
         public int ProfileType { get; set; }
         public string Address { get; set; }
         public string Pincode { get; set; }
+        [JsonIgnore]
         public int OTP { get; set; }
+        [JsonIgnore]
         public Guid? ResetGuid { get; set; }
         public bool IsMobileVerified { get; set; }
         public bool IsPasswordOtpApproved { get; set; }
