@@ -116,5 +116,16 @@ namespace TelleLia.Tests
             Assert.False((bool)answer["IsSuccess"]);
             Assert.Equal("Please enter Name.", (string)answer["ErrorMessage"]);
         }
+
+        [Fact]
+        public async Task SearchAndSignIn_IgnoreLetterCase()
+        {
+            var search = await GetJson("/Home/GetPaginationForCaseLaw?SearchText=RULING 1&PageNumber=1&PageSize=5&OrderBy=Title&OrderDir=asc");
+            Assert.Equal(3, (int)search["RecordCount"]);
+            await Accounts.SignUp(_factory, "Gita.Bose@Example.IN", "9800000030");
+            var signIn = await Accounts.Post(Accounts.NewClient(_factory), "/Admin/FncUserLogin",
+                new Dictionary<string, string> { ["EmailID"] = "gita.bose@example.in", ["Password"] = "Secret#1" });
+            Assert.True((bool)signIn["IsSuccess"], (string)signIn["ErrorMessage"]);
+        }
     }
 }

@@ -31,6 +31,12 @@ namespace APDataLayer
         public DbSet<Counsel> Counsel { get; set; }
         public DbSet<SearchResult> SearchResult { get; set; }
 
+        /// <summary>Text compares without letter case, as users expect.</summary>
+        protected override void ConfigureConventions(ModelConfigurationBuilder configurationBuilder)
+        {
+            configurationBuilder.Properties<string>().UseCollation("NOCASE");
+        }
+
         protected override void OnModelCreating(ModelBuilder modelBuilder)
         {
             modelBuilder.Entity<States>().HasMany(s => s.Cities).WithOne().HasForeignKey(c => c.StateId);

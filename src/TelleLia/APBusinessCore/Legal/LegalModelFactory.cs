@@ -27,7 +27,7 @@ namespace APBusinessCore.Legal
         /// <summary>The active case laws whose title holds SearchText.</summary>
         public static IQueryable<CasesManagement> CaseLaws(DatabaseContext context, string SearchText)
         {
-            return context.CasesManagement.Where(c => c.IsActive && (string.IsNullOrEmpty(SearchText) || c.Title.Contains(SearchText)));
+            return context.CasesManagement.Where(c => c.IsActive && (string.IsNullOrEmpty(SearchText) || EF.Functions.Like(c.Title, "%" + SearchText + "%")));
         }
 
         public async Task<string> GetDetailByUrl(string Url, long RegistrationID)
@@ -52,7 +52,7 @@ namespace APBusinessCore.Legal
 
         public Task<(string, int)> GetNotificationForFrontend(string SearchText, int PageNumber, int PageSize, string OrderBy, string OrderDir, int CategoryId)
         {
-            var query = _context.Notification.Where(n => n.CategoryId == CategoryId && (string.IsNullOrEmpty(SearchText) || n.Title.Contains(SearchText)));
+            var query = _context.Notification.Where(n => n.CategoryId == CategoryId && (string.IsNullOrEmpty(SearchText) || EF.Functions.Like(n.Title, "%" + SearchText + "%")));
             return Answer.Page(query, PageNumber, PageSize, OrderBy, OrderDir);
         }
 
@@ -64,7 +64,7 @@ namespace APBusinessCore.Legal
 
         public Task<(string, int)> GetNewsFeedsForFrontend(string SearchText, int PageNumber, int PageSize, string OrderBy, string OrderDir)
         {
-            var query = _context.NewsFeeds.Where(n => string.IsNullOrEmpty(SearchText) || n.Title.Contains(SearchText));
+            var query = _context.NewsFeeds.Where(n => string.IsNullOrEmpty(SearchText) || EF.Functions.Like(n.Title, "%" + SearchText + "%"));
             return Answer.Page(query, PageNumber, PageSize, OrderBy, OrderDir);
         }
 

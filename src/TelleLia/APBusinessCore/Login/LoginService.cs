@@ -302,8 +302,9 @@ namespace APBusinessCore.Login
 
         public Task<(string, int)> GetClientGSTINsData(string SearchText, int PageNumber, int PageSize, string OrderBy, string OrderDir, long RegistrationID)
         {
+            string pattern = "%" + SearchText + "%";
             var query = _context.SearchResult.Where(s => s.RegistrationID == RegistrationID
-                && (string.IsNullOrEmpty(SearchText) || s.gstin.Contains(SearchText) || s.lgnm.Contains(SearchText) || s.tradeNam.Contains(SearchText)));
+                && (string.IsNullOrEmpty(SearchText) || EF.Functions.Like(s.gstin, pattern) || EF.Functions.Like(s.lgnm, pattern) || EF.Functions.Like(s.tradeNam, pattern)));
             return Answer.Page(query, PageNumber, PageSize, OrderBy, OrderDir);
         }
 
