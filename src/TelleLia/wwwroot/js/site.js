@@ -18,14 +18,15 @@ document.addEventListener('submit', async function (e) {
         target.innerHTML = await res.text();
         return;
     }
-    var json = await (await fetch(form.action, { method: 'POST', body: data })).json();
+    var text = await (await fetch(form.action, { method: 'POST', body: data })).text();
+    try { var json = JSON.parse(text); } catch (err) { return show(text); }
     var rm = answer(json);
     if (target && json.data) {
         var body = new FormData();
         body.append('Data', JSON.stringify(json.data));
         target.innerHTML = await (await fetch('/Admin/BindInValidGSTIN', { method: 'POST', body: body })).text();
     }
-    if (rm.IsRedirect && rm.RedirectUrl) location.href = rm.RedirectUrl;
+    if (rm.IsSuccess && rm.IsRedirect && rm.RedirectUrl) location.href = rm.RedirectUrl;
     else if (rm.IsSuccess && (json.ReturnUrl || form.dataset.next)) location.href = json.ReturnUrl || form.dataset.next;
 });
 
