@@ -48,6 +48,11 @@ namespace ExcelDataReader
                     }
                     table.Rows.Add(row);
                 }
+                // Like the package, leave out the empty rows that no filled row follows.
+                while (table.Rows.Count > 0 && Array.TrueForAll(table.Rows[^1].ItemArray, value => value is DBNull))
+                {
+                    table.Rows.RemoveAt(table.Rows.Count - 1);
+                }
                 dataSet.Tables.Add(table);
             } while (reader.NextResult());
             return dataSet;
