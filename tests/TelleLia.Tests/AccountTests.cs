@@ -2,8 +2,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
+using System.Security.Claims;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Authentication.Cookies;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static TelleLia.Tests.Accounts;
@@ -32,8 +37,10 @@ namespace TelleLia.Tests
             var again = await Post(client, "/Admin/savefnc", Form("FullName", "Arjun", "Mobile", "9800000001", "Email", "other@example.com", "Password", "x"));
             Assert.False((bool)again["IsSuccess"]);
 
-            var verified = await Post(client, "/Admin/FncVerifyOtp", Form("Id", id.ToString(), "OTP", Otp(_factory, id).ToString(), "Type", "2"));
-            Assert.True((bool)verified["IsSuccess"], (string)verified["ErrorMessage"]);
+            var verify = await client.PostAsync("/Admin/FncVerifyOtp", new FormUrlEncodedContent(Form("Id", id.ToString(), "OTP", Otp(_factory, id).ToString(), "Type", "1")));
+            string cookie = verify.Headers.GetValues("Set-Cookie").Single().Split(';')[0].Split('=', 2)[1];
+            var ticket = _factory.Services.GetRequiredService<IOptionsMonitor<CookieAuthenticationOptions>>().Get(CookieAuthenticationDefaults.AuthenticationScheme).TicketDataFormat.Unprotect(cookie);
+            Assert.Equal("User", ticket.Principal.FindFirst(ClaimTypes.Role).Value);
             var page = await client.GetAsync("/Changepassword");
             Assert.Equal(HttpStatusCode.OK, page.StatusCode);
             Assert.Contains("arjun@example.com", await page.Content.ReadAsStringAsync());

@@ -73,6 +73,8 @@ namespace TelleLia.Tests
             fields["IndustryId"] = "6,7";
             var answer = (await PostMultipart(client, "/Admin/fncCompleteProfile", Multipart(fields)))["ResponseModel"];
             Assert.Equal("User data updated successfully.", (string)answer["SuccessMessage"]);
+            fields["CategoryId"] = "9";
+            await PostMultipart((await SignUp(_factory, "prefs2@example.com", "9800000025")).client, "/Admin/fncCompleteProfile", Multipart(fields));
             _factory.Seed(context =>
             {
                 Assert.Equal(new long[] { 3 }, context.UserCategoryMapping.Where(m => m.RegistrationID == id).Select(m => m.CategoryId));
@@ -130,6 +132,9 @@ namespace TelleLia.Tests
 
             var deleted = await Post(client, "/Admin/FncDeleteGstNumber", new Dictionary<string, string> { ["GSTNumbers"] = "07AAACR5055K1Z7,29AABCT1332L1ZU" });
             Assert.True((bool)deleted["IsSuccess"]);
+            var other = Multipart(new Dictionary<string, string> { ["RegistrationID"] = id.ToString() });
+            other.Add(new ByteArrayContent(sheet.ToArray()), "file", "clients.xlsx");
+            await PostMultipart((await SignUp(_factory, "gst2@example.com", "9800000026")).client, "/Admin/UploadGSTIN", other);
             _factory.Seed(context => Assert.Equal(new[] { "27AAPFU0939F1ZV" }, context.SearchResult.Where(s => s.RegistrationID == id).Select(s => s.gstin)));
         }
     }

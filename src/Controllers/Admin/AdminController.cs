@@ -405,9 +405,9 @@ namespace TelleLia.Controllers
             return View();
         }
         [Route("Logout")]
-        public IActionResult Logout()
+        public async Task<IActionResult> Logout()
         {
-            HttpContext.SignOutAsync(CookieAuthenticationDefaults.AuthenticationScheme);
+            await HttpContext.SignOutAsync(CookieAuthenticationDefaults.AuthenticationScheme);
             return RedirectToAction("Index", "Home");
         }
         public IActionResult ResetPassword()
@@ -454,7 +454,7 @@ namespace TelleLia.Controllers
 
         [HttpPost]
         [AllowAnonymous]
-        public JsonResult FncUserLogin(string EmailID, string Password, string ReturnUrl)
+        public async Task<JsonResult> FncUserLogin(string EmailID, string Password, string ReturnUrl)
         {
             try
             {
@@ -491,7 +491,7 @@ namespace TelleLia.Controllers
                         ClaimsPrincipal principal = new ClaimsPrincipal(identity);
                         // sign-in
 
-                        HttpContext.SignInAsync(CookieAuthenticationDefaults.AuthenticationScheme, principal);
+                        await HttpContext.SignInAsync(CookieAuthenticationDefaults.AuthenticationScheme, principal);
                         if (string.IsNullOrEmpty(ReturnUrl))
                         {
                             ReturnUrl = "/";
@@ -677,7 +677,7 @@ namespace TelleLia.Controllers
                     string IndustryId = formCollection["IndustryId"];
 
                     UserProfiles data = new UserProfiles();                
-                ResponseModel _UserModel = JsonConvert.DeserializeObject<ResponseModel>(_Login.UserIndustryBinding(RegistrationID, StateId, CityId, CategoryId, IndustryId, ProfileType));
+                ResponseModel _UserModel = JsonConvert.DeserializeObject<ResponseModel>(_Login.UserIndustryBinding(registrationID, StateId, CityId, CategoryId, IndustryId, ProfileType));
                 if (_UserModel.IsSuccess)
                 {
                     ResponseModel.IsSuccess = true;
@@ -854,7 +854,7 @@ namespace TelleLia.Controllers
                     registration.FirstName = data.Name;
                     registration.MobileNumber = data.MobileNumber;
                     registration.Email = data.EmailId;
-                    registration.RegistrationType = Type;
+                    registration.RegistrationType = data.RegistrationType;
                     // create claims 
                     List<Claim> claims = new List<Claim>()
                         {
@@ -870,7 +870,7 @@ namespace TelleLia.Controllers
                     // create principal
                     ClaimsPrincipal principal = new ClaimsPrincipal(identity);
                     // sign-in
-                    HttpContext.SignInAsync(CookieAuthenticationDefaults.AuthenticationScheme, principal);
+                    await HttpContext.SignInAsync(CookieAuthenticationDefaults.AuthenticationScheme, principal);
                 }
             }
             catch (Exception ex)
@@ -963,7 +963,7 @@ namespace TelleLia.Controllers
                 GSTFillingTrackerRequest request = new GSTFillingTrackerRequest
                 {
                     GSTNumbers = gstinList,
-                    RegistrationId = RegistrationID
+                    RegistrationId = registrationID
                 };
                 string response = await _IGSTAPIINtegration.AddGSTNumberToUser(request);
 

@@ -68,6 +68,7 @@ namespace APModels.APIModels
         public string Name { get; set; }
         public string MobileNumber { get; set; }
         public string EmailId { get; set; }
+        public int RegistrationType { get; set; }
     }
 }
 

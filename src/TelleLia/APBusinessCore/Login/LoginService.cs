@@ -97,7 +97,7 @@ namespace APBusinessCore.Login
             }
             user.IsMobileVerified = true;
             await _context.SaveChangesAsync();
-            return Answer.Success(new RegistrationAPI { RegistrationID = user.RegistrationID, Name = user.FirstName, MobileNumber = user.MobileNumber, EmailId = user.Email }, "Mobile number verified.");
+            return Answer.Success(new RegistrationAPI { RegistrationID = user.RegistrationID, Name = user.FirstName, MobileNumber = user.MobileNumber, EmailId = user.Email, RegistrationType = user.RegistrationType }, "Mobile number verified.");
         }
 
         public async Task<string> ResendOtp(long Id, int Type)
