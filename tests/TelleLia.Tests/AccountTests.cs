@@ -55,6 +55,13 @@ namespace TelleLia.Tests
             var answer = await Post(NewClient(_factory), "/Admin/FncVerifyOtp", Form("Id", id.ToString(), "OTP", (otp == 999999 ? 100000 : otp + 1).ToString(), "Type", "2"));
             Assert.False((bool)answer["IsSuccess"]);
             Assert.Equal("The OTP is not valid.", (string)answer["ErrorMessage"]);
+
+            // After five wrong tries the OTP is used up; a new one must be sent.
+            for (int wrong = 2; wrong <= 5; wrong++)
+            {
+                await Post(NewClient(_factory), "/Admin/FncVerifyOtp", Form("Id", id.ToString(), "OTP", ((otp - 100000 + wrong) % 900000 + 100000).ToString(), "Type", "2"));
+            }
+            Assert.False((bool)(await Post(NewClient(_factory), "/Admin/FncVerifyOtp", Form("Id", id.ToString(), "OTP", otp.ToString(), "Type", "2")))["IsSuccess"]);
         }
 
         [Fact]

@@ -44,6 +44,11 @@ namespace TelleLia.Tests
                 Assert.True(File.Exists(Path.Combine(_factory.Folder, "wwwroot", user.userImage.TrimStart('/'))));
             });
             Assert.Contains("Meera S. Shah", await client.GetStringAsync("/profile"));
+
+            form = Multipart(new Dictionary<string, string> { ["RegistrationID"] = id.ToString(), ["FullName"] = "Meera S. Shah" });
+            form.Add(new ByteArrayContent(new byte[] { 60, 98, 62 }), "Image", "me.html");
+            Assert.False((bool)(await PostMultipart(client, "/Admin/FncEdit", form))["ResponseModel"]["IsSuccess"]);
+            Assert.Empty(Directory.GetFiles(Path.Combine(_factory.Folder, "wwwroot", "Banners", "files"), "*.html"));
         }
 
         [Fact]

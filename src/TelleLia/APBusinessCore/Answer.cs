@@ -43,7 +43,8 @@ namespace APBusinessCore
         public static async Task<(string, int)> Page<T>(IQueryable<T> query, int PageNumber, int PageSize, string OrderBy, string OrderDir)
         {
             int count = await query.CountAsync();
-            var property = string.IsNullOrEmpty(OrderBy) ? null : typeof(T).GetProperty(OrderBy, BindingFlags.IgnoreCase | BindingFlags.Public | BindingFlags.Instance);
+            // Without a known OrderBy the rows go by ID, so that the pages neither repeat nor miss rows.
+            var property = (string.IsNullOrEmpty(OrderBy) ? null : typeof(T).GetProperty(OrderBy, BindingFlags.IgnoreCase | BindingFlags.Public | BindingFlags.Instance)) ?? typeof(T).GetProperty("ID");
             if (property != null)
             {
                 query = string.Equals(OrderDir, "desc", StringComparison.OrdinalIgnoreCase)

@@ -27,6 +27,8 @@ namespace APModels.DatabaseModels
         [JsonIgnore]
         public int OTP { get; set; }
         [JsonIgnore]
+        public int OtpAttempts { get; set; }
+        [JsonIgnore]
         public Guid? ResetGuid { get; set; }
         public bool IsMobileVerified { get; set; }
         public bool IsPasswordOtpApproved { get; set; }

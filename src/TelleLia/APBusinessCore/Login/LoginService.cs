@@ -24,6 +24,7 @@ namespace APBusinessCore.Login
         private readonly Configration _configurations;
         private readonly WebLinkConfiguration _weblinks;
         private readonly PasswordHasher<Registration> _passwordHasher = new PasswordHasher<Registration>();
+        private const int MaxOtpAttempts = 5;
 
         public LoginService(DatabaseContext context, IHttpClientFactory httpClientFactory, IEmailutilityService emailService,
             IOptions<Configration> configurations, IOptions<WebLinkConfiguration> weblinks)
@@ -46,17 +47,23 @@ namespace APBusinessCore.Login
         private async Task SendNewOtp(Registration user)
         {
             user.OTP = RandomNumberGenerator.GetInt32(100000, 1000000);
+            user.OtpAttempts = 0;
             var text = $"Your TelleLia OTP is {user.OTP}";
             var url = $"{_configurations.SMSURL}?mobile={Uri.EscapeDataString(user.MobileNumber)}&message={Uri.EscapeDataString(text)}";
             (await _httpClientFactory.CreateClient().GetAsync(url)).EnsureSuccessStatusCode();
         }
 
-        /// <summary>The user, when the stored OTP matches; the OTP is then used up.</summary>
+        /// <summary>The user, when the stored OTP matches; the OTP is then used up, as it is after MaxOtpAttempts wrong tries.</summary>
         private async Task<Registration> UserWithOtp(long Id, int OTP)
         {
             var user = await _context.Registration.FindAsync(Id);
             if (user == null || user.OTP == 0 || user.OTP != OTP)
             {
+                if (user != null && user.OTP != 0 && ++user.OtpAttempts >= MaxOtpAttempts)
+                {
+                    user.OTP = 0;
+                }
+                await _context.SaveChangesAsync();
                 return null;
             }
             user.OTP = 0;
