@@ -1,5 +1,8 @@
 using System.IO;
+using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using ClosedXML.Excel;
@@ -72,15 +75,28 @@ namespace TelleLia.Tests
             Assert.Equal(400, results.Cell("D7").GetDouble());
             Assert.True(results.Cell("O7").IsEmpty());
             Assert.True(results.Cell("W7").IsEmpty());
+            Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/TempFile/returns_result.xlsx")).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/excelFileToEvaluate/returns.xlsx")).StatusCode);
+
+            // A .csv (extension in capitals) whose CessTP cell is empty: the result is still a workbook.
+            string csv = string.Concat(Enumerable.Repeat("h,h,h,h,h,h,h,h,h,h,h,h,h\n", 4)) + "27AAAAA0000A1Z5,1000,500,500,,400,700,600,0,0,0,0,0\n";
+            form = new MultipartFormDataContent { { new ByteArrayContent(Encoding.UTF8.GetBytes(csv)), "file", "RETURNS.CSV" } };
+            answer = JObject.Parse(await (await client.PostAsync("/GST/FncProcessExcel", form)).Content.ReadAsStringAsync())["ResponseModel"];
+            Assert.True((bool)answer["IsSuccess"], (string)answer["ErrorMessage"]);
+            using var fromCsv = new XLWorkbook(new MemoryStream(await client.GetByteArrayAsync((string)answer["RedirectUrl"])));
+            Assert.Equal(300, fromCsv.Worksheet("Results").Cell("W6").GetDouble());
         }
 
         [Fact]
-        public async Task ProcessExcel_WithoutAFile_SaysSo()
+        public async Task ProcessExcel_WithoutAFileOrWithAnotherType_SaysSo()
         {
             var form = new MultipartFormDataContent { { new StringContent("x"), "note" } };
             var answer = JObject.Parse(await (await _factory.CreateClient().PostAsync("/GST/FncProcessExcel", form)).Content.ReadAsStringAsync())["ResponseModel"];
             Assert.False((bool)answer["IsSuccess"]);
             Assert.Equal("No file to upload!!!!", (string)answer["ErrorMessage"]);
+            form = new MultipartFormDataContent { { new StringContent("x"), "file", "notes.txt" } };
+            answer = JObject.Parse(await (await _factory.CreateClient().PostAsync("/GST/FncProcessExcel", form)).Content.ReadAsStringAsync())["ResponseModel"];
+            Assert.Equal("Please upload a .csv, .xls or .xlsx file.", (string)answer["ErrorMessage"]);
         }
     }
 }

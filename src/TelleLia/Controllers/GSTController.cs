@@ -53,6 +53,7 @@ namespace TelleLia.Controllers
             {
                 ResponseModel.IsSuccess = false;
                 ResponseModel.ErrorMessage = $"Gst value not found";
+                ViewBag.ErrorMessage = ResponseModel.ErrorMessage;
             }
             else
             {
@@ -79,13 +80,13 @@ namespace TelleLia.Controllers
                     for (int i = 0; i < HttpContext.Request.Form.Files.Count; i++)
                     {
                         var file = HttpContext.Request.Form.Files[i];
-                        var filesFolder = Path.Combine(_hostingEnvironment.WebRootPath, "excelFileToEvaluate");
+                        var filesFolder = Path.Combine(_hostingEnvironment.ContentRootPath, "excelFileToEvaluate");
                         if (!Directory.Exists(filesFolder))
                         {
                             Directory.CreateDirectory(filesFolder);
                         }
                         var full_path = Path.Combine(filesFolder, Path.GetFileName(file.FileName));
-                        FileName = Path.GetFileNameWithoutExtension(file.FileName).Trim() + "_result" + Path.GetExtension(file.FileName);
+                        FileName = Path.GetFileNameWithoutExtension(file.FileName).Trim() + "_result.xlsx";
 
                         using (var fileStream = new FileStream(full_path, FileMode.Create))
                         {
@@ -98,17 +99,23 @@ namespace TelleLia.Controllers
                             await file.CopyToAsync(ms);
                             ms.Position = 0;
 
-                            if (file.FileName.EndsWith(".csv"))
+                            if (file.FileName.EndsWith(".csv", StringComparison.OrdinalIgnoreCase))
                             {
                                 reader = ExcelReaderFactory.CreateCsvReader(ms);
                             }
-                            else if (file.FileName.EndsWith(".xls"))
+                            else if (file.FileName.EndsWith(".xls", StringComparison.OrdinalIgnoreCase))
                             {
                                 reader = ExcelReaderFactory.CreateBinaryReader(ms);
                             }
-                            else if (file.FileName.EndsWith(".xlsx"))
+                            else if (file.FileName.EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase))
                             {
                                 reader = ExcelReaderFactory.CreateOpenXmlReader(ms);
+                            }
+                            else
+                            {
+                                ResponseModel.IsSuccess = false;
+                                ResponseModel.ErrorMessage = "Please upload a .csv, .xls or .xlsx file.";
+                                return Json(new { ResponseModel });
                             }
 
                             dsFileRecords = reader.AsDataSet(new ExcelDataSetConfiguration()
@@ -189,14 +196,14 @@ namespace TelleLia.Controllers
 
                     for (int i = 3; i < dsFileRecords.Tables[0].Rows.Count; i++)
                     {
-                        if (Convert.ToDecimal(dsFileRecords.Tables[0].Rows[i][2]) == Convert.ToDecimal(dsFileRecords.Tables[0].Rows[i][3])
-                            && Convert.ToDecimal(dsFileRecords.Tables[0].Rows[i][10]) == Convert.ToDecimal(dsFileRecords.Tables[0].Rows[i][11]))
+                        if (ToDecimal(dsFileRecords.Tables[0].Rows[i][2]) == ToDecimal(dsFileRecords.Tables[0].Rows[i][3])
+                            && ToDecimal(dsFileRecords.Tables[0].Rows[i][10]) == ToDecimal(dsFileRecords.Tables[0].Rows[i][11]))
                         {
-                            GstDetails gstDetails = CalculateGST(Tp_IGST: Convert.ToDecimal(dsFileRecords.Tables[0].Rows[i][1]), Tp_CGST: Convert.ToDecimal(dsFileRecords.Tables[0].Rows[i][2]), Tp_SGST: Convert.ToDecimal(dsFileRecords.Tables[0].Rows[i][3]),
-                                              Itc_IGST: Convert.ToDecimal(dsFileRecords.Tables[0].Rows[i][5]), Itc_SGST: Convert.ToDecimal(dsFileRecords.Tables[0].Rows[i][7]), Itc_CGST: Convert.ToDecimal(dsFileRecords.Tables[0].Rows[i][6]),
-                                              reverseCharges_IGST: Convert.ToDecimal(dsFileRecords.Tables[0].Rows[i][9]), reverseCharges_CGST: Convert.ToDecimal(dsFileRecords.Tables[0].Rows[i][10]),
-                                              reverseCharges_SGST: Convert.ToDecimal(dsFileRecords.Tables[0].Rows[i][11]), CessTP: Convert.ToDecimal(dsFileRecords.Tables[0].Rows[i][4]),
-                                              CessITC: Convert.ToDecimal(dsFileRecords.Tables[0].Rows[i][8]), CessRevChar: Convert.ToDecimal(dsFileRecords.Tables[0].Rows[i][12]));
+                            GstDetails gstDetails = CalculateGST(Tp_IGST: ToDecimal(dsFileRecords.Tables[0].Rows[i][1]), Tp_CGST: ToDecimal(dsFileRecords.Tables[0].Rows[i][2]), Tp_SGST: ToDecimal(dsFileRecords.Tables[0].Rows[i][3]),
+                                              Itc_IGST: ToDecimal(dsFileRecords.Tables[0].Rows[i][5]), Itc_SGST: ToDecimal(dsFileRecords.Tables[0].Rows[i][7]), Itc_CGST: ToDecimal(dsFileRecords.Tables[0].Rows[i][6]),
+                                              reverseCharges_IGST: ToDecimal(dsFileRecords.Tables[0].Rows[i][9]), reverseCharges_CGST: ToDecimal(dsFileRecords.Tables[0].Rows[i][10]),
+                                              reverseCharges_SGST: ToDecimal(dsFileRecords.Tables[0].Rows[i][11]), CessTP: ToDecimal(dsFileRecords.Tables[0].Rows[i][4]),
+                                              CessITC: ToDecimal(dsFileRecords.Tables[0].Rows[i][8]), CessRevChar: ToDecimal(dsFileRecords.Tables[0].Rows[i][12]));
 
                             DataRow newDr1data = newDsexcelRecords.Tables[0].NewRow();
 
@@ -368,7 +375,7 @@ namespace TelleLia.Controllers
                         ws1.Columns("F:I").Width = 15;
                         ws1.Tables.FirstOrDefault().ShowAutoFilter = false;
                         wb.Worksheets.FirstOrDefault().Tables.Remove(0);
-                        var filesFolderSave = Path.Combine(_hostingEnvironment.WebRootPath, "TempFile");
+                        var filesFolderSave = Path.Combine(_hostingEnvironment.ContentRootPath, "TempFile");
                         if (!Directory.Exists(filesFolderSave))
                         {
                             Directory.CreateDirectory(filesFolderSave);
@@ -404,12 +411,18 @@ namespace TelleLia.Controllers
         [HttpGet]
         public FileResult DownloadExcel(string FileName)
         {
-            var path = Path.Combine(_hostingEnvironment.WebRootPath, "TempFile", Path.GetFileName(FileName));
+            var path = Path.Combine(_hostingEnvironment.ContentRootPath, "TempFile", Path.GetFileName(FileName));
             byte[] fileBytes = System.IO.File.ReadAllBytes(path);
             return File(fileBytes, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", FileName);
         }
 
         #region --private functions--
+        /// <summary>A numeric cell of the uploaded sheet; an empty cell counts as 0.</summary>
+        private static decimal ToDecimal(object value)
+        {
+            return value is DBNull || string.IsNullOrWhiteSpace(Convert.ToString(value)) ? 0 : Convert.ToDecimal(value);
+        }
+
         private GstDetails CalculateGST(decimal Tp_IGST = 0, decimal Tp_SGST = 0, decimal Tp_CGST = 0,
             decimal Itc_IGST = 0, decimal Itc_CGST = 0, decimal Itc_SGST = 0, decimal reverseCharges_IGST = 0, decimal reverseCharges_CGST = 0,
             decimal reverseCharges_SGST = 0, decimal CessTP = 0, decimal CessITC = 0, decimal CessRevChar = 0)
