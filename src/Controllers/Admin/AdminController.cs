@@ -916,7 +916,7 @@ namespace TelleLia.Controllers
         {
             try
             {
-                // Step 1: Extract the uploaded file and registration ID
+                // Extract the uploaded file and registration ID
                 long RegistrationID = Convert.ToInt64(formCollection["RegistrationID"]);
                 var Files = formCollection.Files.FirstOrDefault();
 
@@ -925,7 +925,7 @@ namespace TelleLia.Controllers
                     return BadRequest("Please upload a valid file.");
                 }
 
-                // Step 2: Prepare containers for read GSTINs
+                // Prepare containers for read GSTINs
                 List<string> invalidGstins = new List<string>();
                 List<string> duplicateGstinList = new List<string>();
                 List<string> gstinList = new List<string>();
@@ -934,7 +934,7 @@ namespace TelleLia.Controllers
                 string message = "";
                 int skippedGstinCount = 0;
 
-                //Step 3: Read the Excel file and extract GSTIN numbers from the first column
+                // Read the Excel file and extract GSTIN numbers from the first column
                 using (var stream = new MemoryStream())
                 {
                     await Files.CopyToAsync(stream);
@@ -959,7 +959,7 @@ namespace TelleLia.Controllers
                     }
                 }
 
-                // Step 4: Prepare the GSTFillingTrackerRequest object and send to API
+                // Prepare the GSTFillingTrackerRequest object and send to API
                 GSTFillingTrackerRequest request = new GSTFillingTrackerRequest
                 {
                     GSTNumbers = gstinList,
@@ -967,7 +967,7 @@ namespace TelleLia.Controllers
                 };
                 string response = await _IGSTAPIINtegration.AddGSTNumberToUser(request);
 
-                // Step 5: Deserialize the API response into a ResponseModel object
+                // Deserialize the API response into a ResponseModel object
                 ResponseModel _Model = JsonConvert.DeserializeObject<ResponseModel>(response);
 
                 if (_Model.IsSuccess)
@@ -981,7 +981,7 @@ namespace TelleLia.Controllers
                             apiGstinCount = returnedGstinList.Count;
                             if (apiGstinCount > 0)
                             {
-                                // Step 6: Calculate message
+                                // Calculate message
                                 int uploadedCount = gstinCount - apiGstinCount;
                                 message = $"We have uploaded {uploadedCount} Out of {gstinCount} GSTIN. Please check the remaining GST and try submitting again";
                             }
@@ -1025,13 +1025,13 @@ namespace TelleLia.Controllers
         {
             try
             {
-                // Step 1: Prepare counters for the GSTINs
+                // Prepare counters for the GSTINs
                 int gstinCount = gstins.Count;
                 int apiGstinCount = 0;
                 string message = "";
                 int skippedGstinCount = 0;
 
-                // Step 2: Prepare the GSTFillingTrackerRequest object and send to API
+                // Prepare the GSTFillingTrackerRequest object and send to API
                 GSTFillingTrackerRequest request = new GSTFillingTrackerRequest
                 {
                     RegistrationId = registrationID,
@@ -1039,7 +1039,7 @@ namespace TelleLia.Controllers
                 };
                 string response = await _IGSTAPIINtegration.AddGSTNumberToUser(request);
 
-                // Step 3: Deserialize the API response into a ResponseModel object
+                // Deserialize the API response into a ResponseModel object
                 ResponseModel _Model = JsonConvert.DeserializeObject<ResponseModel>(response);
 
                 if (_Model.IsSuccess)
@@ -1053,7 +1053,7 @@ namespace TelleLia.Controllers
                             apiGstinCount = returnedGstinList.Count;
                             if (apiGstinCount > 0)
                             {
-                                // Step 4: Calculate message
+                                // Calculate message
                                 int uploadedCount = gstinCount - apiGstinCount;
                                 message = $"We have uploaded {uploadedCount} Out of {gstinCount} GSTIN. Please check the remaining GST and try submitting again";
                             }
