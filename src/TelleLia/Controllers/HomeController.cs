@@ -47,8 +47,8 @@ namespace TelleLia.Controllers
 
         public IActionResult CaseLaws()
         {
-            ViewBag.CourtName = Enum.GetValues(typeof(APUtility.Enum.Constants.CourtName)).Cast<APUtility.Enum.Constants.CourtName>().Select(rt => new APUtility.Enum.EnumToClass() { Value = (int?)rt, Name = ((APUtility.Enum.Constants.CourtName)rt).ToString() }).ToList();
-            ViewBag.InFavourOf = Enum.GetValues(typeof(APUtility.Enum.Constants.InFavourOf)).Cast<APUtility.Enum.Constants.InFavourOf>().Select(rt => new APUtility.Enum.EnumToClass() { Value = (int?)rt, Name = ((APUtility.Enum.Constants.InFavourOf)rt).ToString() }).ToList();
+            ViewBag.CourtName = Enum.GetValues(typeof(APUtility.Enum.Constants.CourtName)).Cast<APUtility.Enum.Constants.CourtName>().Select(rt => new APUtility.Enum.EnumToClass() { Value = (int?)rt, Name = rt.ToString() }).ToList();
+            ViewBag.InFavourOf = Enum.GetValues(typeof(APUtility.Enum.Constants.InFavourOf)).Cast<APUtility.Enum.Constants.InFavourOf>().Select(rt => new APUtility.Enum.EnumToClass() { Value = (int?)rt, Name = rt.ToString() }).ToList();
             return View();
         }
 
@@ -67,8 +67,8 @@ public async Task<IActionResult> CaseLawsDetail(string id)
     {
         detail = JsonConvert.DeserializeObject<caselawfrontendbind>(getData.Data);
     }
-    ViewBag.CourtName = Enum.GetValues(typeof(APUtility.Enum.Constants.CourtName)).Cast<APUtility.Enum.Constants.CourtName>().Select(rt => new APUtility.Enum.EnumToClass() { Value = (int?)rt, Name = ((APUtility.Enum.Constants.CourtName)rt).ToString() }).ToList();
-    ViewBag.InFavourOf = Enum.GetValues(typeof(APUtility.Enum.Constants.InFavourOf)).Cast<APUtility.Enum.Constants.InFavourOf>().Select(rt => new APUtility.Enum.EnumToClass() { Value = (int?)rt, Name = ((APUtility.Enum.Constants.InFavourOf)rt).ToString() }).ToList();
+    ViewBag.CourtName = Enum.GetValues(typeof(APUtility.Enum.Constants.CourtName)).Cast<APUtility.Enum.Constants.CourtName>().Select(rt => new APUtility.Enum.EnumToClass() { Value = (int?)rt, Name = rt.ToString() }).ToList();
+    ViewBag.InFavourOf = Enum.GetValues(typeof(APUtility.Enum.Constants.InFavourOf)).Cast<APUtility.Enum.Constants.InFavourOf>().Select(rt => new APUtility.Enum.EnumToClass() { Value = (int?)rt, Name = rt.ToString() }).ToList();
 
     return View(detail);
 }
@@ -125,7 +125,7 @@ public async Task<IActionResult> CaseLawsDetail(string id)
         public IActionResult Login(string ReturnUrl)
         {
             ViewBag.ReturnUrl = ReturnUrl;
-            ViewBag.Profession = Enum.GetValues(typeof(APUtility.Enum.Constants.ProfessionType)).Cast<APUtility.Enum.Constants.ProfessionType>().Select(rt => new APUtility.Enum.EnumToClass() { Value = (int?)rt, Name = ((APUtility.Enum.Constants.ProfessionType)rt).ToString() }).ToList();
+            ViewBag.Profession = Enum.GetValues(typeof(APUtility.Enum.Constants.ProfessionType)).Cast<APUtility.Enum.Constants.ProfessionType>().Select(rt => new APUtility.Enum.EnumToClass() { Value = (int?)rt, Name = rt.ToString() }).ToList();
             return View();
         }
 
@@ -267,7 +267,7 @@ public async Task<IActionResult> CaseLawsDetail(string id)
 
         public async Task<JsonResult> Bookmark(long ReportId, long RegID)
         {
-            ResponseModel = JsonConvert.DeserializeObject<ResponseModel>(await _IPCRWebBinding.SaveBookmark(ReportId, Convert.ToInt64(registrationID)));
+            ResponseModel = JsonConvert.DeserializeObject<ResponseModel>(await _IPCRWebBinding.SaveBookmark(ReportId, registrationID));
 
             return Json(new
             {

@@ -289,7 +289,7 @@ namespace TelleLia.Controllers
                                 select new TextValueBindingModel()
                                 {
                                     Text = p.CourtName,
-                                    Value = (long)p.CourtId
+                                    Value = p.CourtId
                                 }).ToList();
                 ResponseModel.IsSuccess = true;
                 ResponseModel.Data = JsonConvert.SerializeObject(DropDown);
@@ -406,7 +406,7 @@ namespace TelleLia.Controllers
                                 select new TextValueBindingModel()
                                 {
                                     Text = p.CourtName,
-                                    Value = (long)p.CourtId
+                                    Value = p.CourtId
                                 }).ToList();
                 ResponseModel.IsSuccess = true;
                 ResponseModel.Data = JsonConvert.SerializeObject(DropDown);
