@@ -247,7 +247,7 @@ namespace TelleLia.Controllers
                         {
                             DataRow newDr2data = newDsexcelRecords.Tables[0].NewRow();
 
-                            newDr2data[0] = dsFileRecords.Tables[0].Rows[i][0]; ;
+                            newDr2data[0] = dsFileRecords.Tables[0].Rows[i][0];
                             newDr2data[1] = dsFileRecords.Tables[0].Rows[i][1];
                             newDr2data[2] = dsFileRecords.Tables[0].Rows[i][2];
                             newDr2data[3] = dsFileRecords.Tables[0].Rows[i][3];
@@ -380,8 +380,7 @@ namespace TelleLia.Controllers
                         {
                             Directory.CreateDirectory(filesFolderSave);
                         }
-                        var uploadsFolder = filesFolderSave;
-                        var FolderPath = Path.Combine(uploadsFolder, FileName);
+                        var FolderPath = Path.Combine(filesFolderSave, FileName);
                         if (System.IO.File.Exists(FolderPath))
                             System.IO.File.Delete(FolderPath);
                         wb.SaveAs(FolderPath);
