@@ -188,11 +188,11 @@ public async Task<IActionResult> CaseLawsDetail(string id)
         [HttpGet]
         public async Task<JsonResult> GetPaginationForCaseLaw(string SearchText, int PageNumber, int PageSize, string OrderBy, string OrderDir)
         {         
-            var count = await _LegalModelFactory.GetCaseLawDataForFrontend(SearchText, PageNumber, PageSize, OrderBy, OrderDir);
+            var result = await _LegalModelFactory.GetCaseLawDataForFrontend(SearchText, PageNumber, PageSize, OrderBy, OrderDir);
 
-            var lists = JsonConvert.DeserializeObject<List<CasesManagement>>(count.Item1);
+            var lists = JsonConvert.DeserializeObject<List<CasesManagement>>(result.Item1);
 
-            var paginatedList = PaginatedList<CasesManagement>.Create(lists.AsQueryable<CasesManagement>(), PageNumber, PageSize, count.Item2);
+            var paginatedList = PaginatedList<CasesManagement>.Create(lists.AsQueryable<CasesManagement>(), PageNumber, PageSize, result.Item2);
 
             if (paginatedList.Count > 0)
             {
@@ -233,11 +233,11 @@ public async Task<IActionResult> CaseLawsDetail(string id)
         {
             var categoryID = 2;
 
-            var count = await _LegalModelFactory.GetNotificationForFrontend(SearchText, PageNumber, PageSize, OrderBy, OrderDir, categoryID);
+            var result = await _LegalModelFactory.GetNotificationForFrontend(SearchText, PageNumber, PageSize, OrderBy, OrderDir, categoryID);
 
-            var lists = JsonConvert.DeserializeObject<List<Notification>>(count.Item1);
+            var lists = JsonConvert.DeserializeObject<List<Notification>>(result.Item1);
 
-            var paginatedList = PaginatedList<Notification>.Create(lists.AsQueryable<Notification>(), PageNumber, PageSize, count.Item2);
+            var paginatedList = PaginatedList<Notification>.Create(lists.AsQueryable<Notification>(), PageNumber, PageSize, result.Item2);
 
             if (paginatedList.Count > 0)
             {
@@ -280,11 +280,11 @@ public async Task<IActionResult> CaseLawsDetail(string id)
         {
             try
             {
-                var count = await _IPCRWebBinding.GetcaseData(SearchText, PageNumber, PageSize, OrderBy, OrderDir);
+                var result = await _IPCRWebBinding.GetcaseData(SearchText, PageNumber, PageSize, OrderBy, OrderDir);
 
-                var lists = JsonConvert.DeserializeObject<List<CasesManagement>>(count.Item1);
+                var lists = JsonConvert.DeserializeObject<List<CasesManagement>>(result.Item1);
 
-                var paginatedList = PaginatedList<CasesManagement>.Create(lists.AsQueryable<CasesManagement>(), PageNumber, PageSize, count.Item2);
+                var paginatedList = PaginatedList<CasesManagement>.Create(lists.AsQueryable<CasesManagement>(), PageNumber, PageSize, result.Item2);
 
                 if (paginatedList.Count > 0)
                 {
@@ -350,11 +350,11 @@ public async Task<IActionResult> CaseLawsDetail(string id)
         [HttpGet]
         public async Task<JsonResult> GetPaginationForNewsfeeds(string SearchText, int PageNumber, int PageSize, string OrderBy, string OrderDir)
         {
-            var count = await _LegalModelFactory.GetNewsFeedsForFrontend(SearchText, PageNumber, PageSize, OrderBy, OrderDir);
+            var result = await _LegalModelFactory.GetNewsFeedsForFrontend(SearchText, PageNumber, PageSize, OrderBy, OrderDir);
 
-            var lists = JsonConvert.DeserializeObject<List<NewsFeeds>>(count.Item1);
+            var lists = JsonConvert.DeserializeObject<List<NewsFeeds>>(result.Item1);
 
-            var paginatedList = PaginatedList<NewsFeeds>.Create(lists.AsQueryable<NewsFeeds>(), PageNumber, PageSize, count.Item2);
+            var paginatedList = PaginatedList<NewsFeeds>.Create(lists.AsQueryable<NewsFeeds>(), PageNumber, PageSize, result.Item2);
 
             if (paginatedList.Count > 0)
             {
