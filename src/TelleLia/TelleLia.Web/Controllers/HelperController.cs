@@ -103,14 +103,14 @@ namespace TelleLia.Controllers
             }
             if (ResponseModel1.IsSuccess)
             {
-                var ListOfCategories = (from p in JsonConvert.DeserializeObject<List<APModels.DatabaseModels.Industry>>(ResponseModel1.Data)
+                var ListOfIndustries = (from p in JsonConvert.DeserializeObject<List<APModels.DatabaseModels.Industry>>(ResponseModel1.Data)
                                         select new TextValueWithSelectedBindingValue()
                                         {
                                             Text = p.IndustryName,
                                             Value = p.IndustryId,
                                             IsSelected = listuserindustry.Any(x => x.IndustryId == p.IndustryId)
                                         }).ToList();
-                ResponseModel.Data = JsonConvert.SerializeObject(ListOfCategories);
+                ResponseModel.Data = JsonConvert.SerializeObject(ListOfIndustries);
             }
             ResponseModel.IsSuccess = ResponseModel1.IsSuccess;
             ResponseModel.ErrorMessage = ResponseModel1.ErrorMessage;
@@ -122,12 +122,12 @@ namespace TelleLia.Controllers
         public async Task<JsonResult> FncGetAllCategoriesDataForCheckBox()
         {
             List<UserCategoryMapping> listusercategory = new List<UserCategoryMapping>();
-            List<LegalCategory> lstindu = new List<LegalCategory>();
+            List<LegalCategory> lstcategory = new List<LegalCategory>();
             ResponseModel ResponseModel1 = JsonConvert.DeserializeObject<ResponseModel>(await _Industry.CategoriesList());
             ResponseModel ResponseModel2 = JsonConvert.DeserializeObject<ResponseModel>(await _Industry.selectCategoryByUser(registrationID));
             if (ResponseModel2.IsSuccess)
             {
-                lstindu = JsonConvert.DeserializeObject<List<LegalCategory>>(ResponseModel1.Data);
+                lstcategory = JsonConvert.DeserializeObject<List<LegalCategory>>(ResponseModel1.Data);
                 listusercategory = JsonConvert.DeserializeObject<List<UserCategoryMapping>>(ResponseModel2.Data);
             }
             if (ResponseModel1.IsSuccess)
