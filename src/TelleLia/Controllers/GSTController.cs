@@ -340,9 +340,9 @@ namespace TelleLia.Controllers
                                 row.Cells().Style.Alignment.Vertical = XLAlignmentVerticalValues.Center;
                                 foreach (var cell in row.Cells().Skip(1))
                                 {
-                                    if (double.TryParse(cell.GetValue<string>(), out var xx))
+                                    if (double.TryParse(cell.GetValue<string>(), out var number))
                                     {
-                                        cell.Value = xx;
+                                        cell.Value = number;
                                         cell.Style.NumberFormat.SetFormat("#,##0; -#,##0; -??; @");
                                     }
                                 }
@@ -361,9 +361,9 @@ namespace TelleLia.Controllers
                             row.Cells().Style.Alignment.Vertical = XLAlignmentVerticalValues.Center;
                             foreach (var cell in row.Cells().Skip(1))
                             {
-                                if (double.TryParse(cell.GetValue<string>(), out var xx))
+                                if (double.TryParse(cell.GetValue<string>(), out var number))
                                 {
-                                    cell.Value = xx;
+                                    cell.Value = number;
                                     cell.Style.NumberFormat.SetFormat("#,##0; -#,##0; -??; @");
                                 }
                             }
