@@ -380,11 +380,11 @@ namespace TelleLia.Controllers
         {
             ViewBag.Id = id.ToUpper();
             caselawfrontendbind data = new caselawfrontendbind();
-            ResponseModel _UserModel = JsonConvert.DeserializeObject<ResponseModel>(await _IPCRWebBinding.GetMyBookmarkData(registrationID));
-            if (_UserModel.IsSuccess)
+            ResponseModel _BookmarkModel = JsonConvert.DeserializeObject<ResponseModel>(await _IPCRWebBinding.GetMyBookmarkData(registrationID));
+            if (_BookmarkModel.IsSuccess)
             {
                 ViewBag.IsSuccess = true;
-                data = JsonConvert.DeserializeObject<caselawfrontendbind>(_UserModel.Data);
+                data = JsonConvert.DeserializeObject<caselawfrontendbind>(_BookmarkModel.Data);
                 ResponseModel _Response = JsonConvert.DeserializeObject<ResponseModel>(_Login.GetUserById(registrationID));
                 if (_Response.IsSuccess)
                 {
@@ -400,7 +400,7 @@ namespace TelleLia.Controllers
             else
             {
                 ViewBag.IsSuccess = false;
-                ViewBag.ErrorMessage = _UserModel.ErrorMessage;
+                ViewBag.ErrorMessage = _BookmarkModel.ErrorMessage;
             }
             return View();
         }
@@ -741,11 +741,11 @@ namespace TelleLia.Controllers
                         ResponseModel = JsonConvert.DeserializeObject<ResponseModel>(await _Login.Update(myDetail, registrationID));
                         if (ResponseModel.IsSuccess)
                         {
-                            UserProfile _ResponseModel = JsonConvert.DeserializeObject<UserProfile>(ResponseModel.Data);
+                            UserProfile _UserProfile = JsonConvert.DeserializeObject<UserProfile>(ResponseModel.Data);
                             if (Files.Count > 0)
                             {
                                 HangfireBackgroundJobs hangfireBackgroundJobs = new HangfireBackgroundJobs();
-                                hangfireBackgroundJobs.UploadBlogFiles(Files, BucketName, _hostingEnvironment, _weblinks, _configurations, _FileUpload, _ResponseModel.RegistrationID, _Login);
+                                hangfireBackgroundJobs.UploadBlogFiles(Files, BucketName, _hostingEnvironment, _weblinks, _configurations, _FileUpload, _UserProfile.RegistrationID, _Login);
                             }
                         }
                     }
@@ -918,9 +918,9 @@ namespace TelleLia.Controllers
             {
                 // Extract the uploaded file and registration ID
                 long RegistrationID = Convert.ToInt64(formCollection["RegistrationID"]);
-                var Files = formCollection.Files.FirstOrDefault();
+                var file = formCollection.Files.FirstOrDefault();
 
-                if (Files == null || Files.Length == 0)
+                if (file == null || file.Length == 0)
                 {
                     return BadRequest("Please upload a valid file.");
                 }
@@ -937,7 +937,7 @@ namespace TelleLia.Controllers
                 // Read the Excel file and extract GSTIN numbers from the first column
                 using (var stream = new MemoryStream())
                 {
-                    await Files.CopyToAsync(stream);
+                    await file.CopyToAsync(stream);
 
                     // Set EPPlus license context (Must be set before utilizing the library)
                     OfficeOpenXml.ExcelPackage.LicenseContext = OfficeOpenXml.LicenseContext.Commercial;
