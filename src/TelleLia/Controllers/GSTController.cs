@@ -426,8 +426,8 @@ namespace TelleLia.Controllers
             decimal Itc_IGST = 0, decimal Itc_CGST = 0, decimal Itc_SGST = 0, decimal reverseCharges_IGST = 0, decimal reverseCharges_CGST = 0,
             decimal reverseCharges_SGST = 0, decimal CessTP = 0, decimal CessITC = 0, decimal CessRevChar = 0)
         {
-            var itcCfCgst = default(decimal);
-            var itcCfSgst = default(decimal);
+            decimal itcCfCgst = 0;
+            decimal itcCfSgst = 0;
             GstDetails gstDetails = new GstDetails
             {
                 TaxPayableIgst = Tp_IGST,
