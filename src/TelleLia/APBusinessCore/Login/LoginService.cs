@@ -57,9 +57,13 @@ namespace APBusinessCore.Login
         private async Task<Registration> UserWithOtp(long Id, int OTP)
         {
             var user = await _context.Registration.FindAsync(Id);
-            if (user == null || user.OTP == 0 || user.OTP != OTP)
+            if (user == null || user.OTP == 0)
             {
-                if (user != null && user.OTP != 0 && ++user.OtpAttempts >= MaxOtpAttempts)
+                return null;
+            }
+            if (user.OTP != OTP)
+            {
+                if (++user.OtpAttempts >= MaxOtpAttempts)
                 {
                     user.OTP = 0;
                 }
